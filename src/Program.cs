@@ -8,6 +8,17 @@ using static SmsSend.Sms;
 
 namespace SmsSend
 {
+    static class Program
+    {
+        [STAThread]
+        static void Main(string[] args)
+        {
+            globals.UserId = args[0];
+            globals.UserPass = args[1];
+            Application.Run(new Sms());
+        }
+    }
+
     public class Sms : ApplicationContext
     {
         public static class globals
@@ -52,7 +63,7 @@ namespace SmsSend
             switch (Supplier)
             {
                 case 0:
-                    TwilioClient.Init(UserId, UserPass);
+                    TwilioClient.Init(globals.UserId, globals.UserPass);
                     var messageOptions = new CreateMessageOptions(new PhoneNumber(To));
                     {
                         messageOptions.From = new PhoneNumber(SendNom);
