@@ -27,12 +27,12 @@ class Handler(BaseHTTPRequestHandler):
         m = {'sid': 'SM' + uuid.uuid4().hex, 'account_sid': self.path.split('/')[3], 'status': 'queued'}
         for k in 'To', 'From', 'Body':
             m[k.lower()] = form.get(k, [''])[0]
+        b = json.dumps(m)
         with open(sys.argv[2], 'a') as log:
-            log.write(json.dumps(m) + '\n')
-        b = json.dumps(m).encode()
+            log.write(b + '\n')
         self.send_response(201)
         self.send_header('Content-Length', len(b))
         self.end_headers()
-        self.wfile.write(b)
+        self.wfile.write(b.encode())
 
 ThreadingHTTPServer(('127.0.0.1', int(sys.argv[1])), Handler).serve_forever()
