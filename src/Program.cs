@@ -29,7 +29,7 @@ namespace SmsSend
 
         public int Supplier;
         public string SendName;
-        public string SendNom;
+        public string SendNo;
         public string To;
         public string Msg;
         public string UserId;
@@ -49,7 +49,7 @@ namespace SmsSend
                 // Any other missing value, or a missing subkey, throws here and ends the process
                 // through the catch below before anything is sent.
                 SendName = regKey.GetValue("SendName").ToString();
-                SendNom = regKey.GetValue("SendNo").ToString();
+                SendNo = regKey.GetValue("SendNo").ToString();
                 SmsAddr = regKey.GetValue("SmsAddr").ToString();
                 To = regKey.GetValue("To").ToString();
                 Msg = regKey.GetValue("Msg").ToString();
@@ -66,7 +66,7 @@ namespace SmsSend
                     TwilioClient.Init(globals.UserId, globals.UserPass);
                     var messageOptions = new CreateMessageOptions(new PhoneNumber(To));
                     {
-                        messageOptions.From = new PhoneNumber(SendNom);
+                        messageOptions.From = new PhoneNumber(SendNo);
                         messageOptions.Body = Msg;
                     }
 
