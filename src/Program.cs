@@ -65,11 +65,8 @@ namespace SmsSend
                 case 0:
                     TwilioClient.Init(globals.UserId, globals.UserPass);
                     var messageOptions = new CreateMessageOptions(new PhoneNumber(To));
-                    {
-                        messageOptions.From = new PhoneNumber(SendNo);
-                        messageOptions.Body = Msg;
-                    }
-
+                    messageOptions.From = new PhoneNumber(SendNo);
+                    messageOptions.Body = Msg;
                     var message = MessageResource.Create(messageOptions);
                     break;
                 case 1:
