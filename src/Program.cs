@@ -67,7 +67,7 @@ namespace SmsSend
                     var messageOptions = new CreateMessageOptions(new PhoneNumber(To));
                     messageOptions.From = new PhoneNumber(SendNo);
                     messageOptions.Body = Msg;
-                    var message = MessageResource.Create(messageOptions);
+                    MessageResource.Create(messageOptions);
                     break;
                 case 1:
                     break;
